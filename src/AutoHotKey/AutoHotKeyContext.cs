@@ -1,5 +1,5 @@
 using AutoHotKey.Command;
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 using Microsoft.SqlServer.Management.Common;
 
 namespace AutoHotKey

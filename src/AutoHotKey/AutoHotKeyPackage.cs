@@ -1,12 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using AutoHotKey.Command;
-using AutoHotKey.NetForum;
-using TelviLor.SSMSExtensions.Common;
+using NetForumBuddy.NetForum;
+using NetForumBuddy;
 using EnvDTE;
 using EnvDTE80;
 using Microsoft.SqlServer.Management.Common;
@@ -70,7 +71,20 @@ namespace AutoHotKey
 			// Per-user roaming folder; the configuration cache is kept here.
 			ApplicationDataFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "TelviLor.SSMS.Extensions", "AutoHotKey");
 			_netForumConfigurationManager = new NetForumConfigurationManager(ApplicationDataFolderPath);
+			NetForumBuddySettingsManager.Initialize(ApplicationDataFolderPath);
+			try
+			{
+				CustomCommandManager.Initialize(ApplicationDataFolderPath);
+			}
+			catch (Exception ex)
+			{
+				ShowErrorMessageBox("Malformed commands.json File", ex.Message);
+			}
+			var invalidCustomCommands = CustomCommandManager.Validations.Where(x => !x.Valid);
+			if (invalidCustomCommands.Any()) ShowErrorMessageBox("Invalid Custom Commands", string.Join(Environment.NewLine + Environment.NewLine, invalidCustomCommands.Select(y => y.InvalidMessage)));
 		}
+
+		private void ShowErrorMessageBox(string caption, string text) => System.Windows.Forms.MessageBox.Show(text, "NetFORUM Buddy Error - " + caption, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 
 		/// <summary>
 		/// Initialization of the package; this method is called right after the package is sited, so this is the place
@@ -90,6 +104,9 @@ namespace AutoHotKey
 			await HotKeyDocumentationCommand.InitializeAsync(this);
 			await ReloadConfigurationCommand.InitializeAsync(this);
 			await AboutCommand.InitializeAsync(this);
+			await OpenSettingsFormCommand.InitializeAsync(this);
+			await OpenApplicationDataFolderCommand.InitializeAsync(this, ApplicationDataFolderPath);
+			await Updater.CheckForUpdateCommand.InitializeAsync(this);
 
 			_dte = (DTE2)await GetServiceAsync(typeof(DTE));
 			_events = _dte.Events as Events2;
@@ -241,7 +258,7 @@ namespace AutoHotKey
 		{
 			// Compares absolute character offsets; any cursor move after an expansion makes the
 			// next Tab read a new trigger word.
-			return _command != null && _editPointPair != null && _editPointPair.End.AbsoluteCharOffset == textSelection.ActivePoint.AbsoluteCharOffset;
+			return _command != null && _editPointPair != null && _absoluteCharOffset == textSelection.ActivePoint.AbsoluteCharOffset;
 		}
 
 		private async Task ExecuteHotKeyCommand(TextSelection textSelection)
@@ -286,10 +303,18 @@ namespace AutoHotKey
 				_dte.ExecuteCommand("Query.Execute", "");
 				textSelection.MoveToAbsoluteOffset(_editPointPair.End.AbsoluteCharOffset);
 			}
+			else if (_command.PostExecutionBehavior == PostHotKeyCommandExecutionBehavior.PositionCursor)
+			{
+				textSelection.MoveToAbsoluteOffset(_command.PostExecutionCursorPosition >= 0 ? _editPointPair.Start.AbsoluteCharOffset + _command.PostExecutionCursorPosition : _editPointPair.End.AbsoluteCharOffset + _command.PostExecutionCursorPosition);
+			}
+
+			// Recorded after the cursor is placed, so the next Tab from here cycles this command.
+			_absoluteCharOffset = textSelection.ActivePoint.AbsoluteCharOffset;
 		}
 
 		private readonly HashSet<string> _nonNetForumSqlConnections = new HashSet<string>();
 		private int _iteration = 1;
+		private int _absoluteCharOffset = -1;
 
 		/// <summary>
 		/// Blocks on a modal dialog until loading ends or is cancelled. onComplete runs only when

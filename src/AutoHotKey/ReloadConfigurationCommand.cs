@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Design;
 using System.Threading.Tasks;
-using TelviLor.SSMSExtensions.Common;
+using NetForumBuddy;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {

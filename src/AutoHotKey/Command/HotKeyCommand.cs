@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.SqlServer.Management.Common;
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {
@@ -23,7 +23,7 @@ namespace AutoHotKey.Command
             Type typeOfHotKeyCommand = typeof(HotKeyCommand);
             // Only concrete subclasses are collected. Those without HotKeyCommandAttribute are
             // skipped below, so no trigger text can ever select them.
-            HotKeyCommandTypes = Assembly.GetCallingAssembly()
+            HotKeyCommandTypes = typeof(HotKeyCommand).Assembly
                 .GetTypes()
                 .Where(type => type.IsClass && !type.IsAbstract && type.IsSubclassOf(typeOfHotKeyCommand))
                 .ToList();
@@ -50,6 +50,13 @@ namespace AutoHotKey.Command
             type = null;
             attribute = null;
 
+            // A commands.json trigger comes first, or a 3-4 letter one would be taken as a prefix.
+            if (CustomCommandManager.TryGetByTrigger(text, out _))
+            {
+                type = typeof(CustomCommand);
+                return true;
+            }
+
             // Attributes are tried in reflection order and the first match wins, so overlapping
             // trigger patterns resolve by type order.
             foreach (HotKeyCommandAttribute hotKeyCommandAttribute in HotKeyAttributes)
@@ -70,6 +77,11 @@ namespace AutoHotKey.Command
         protected HotKeyCommandAttribute HotKeyTrigger { get; }
         public string PostExecutionText { get; protected set; }
         public bool AutoExecuteQuery { get; protected set; }
+        public PostHotKeyCommandExecutionBehavior PostExecutionBehavior { get; protected set; }
+        /// <summary>
+        /// Counted from the start of the inserted text when 0 or more, from its end when negative.
+        /// </summary>
+        public int PostExecutionCursorPosition { get; protected set; }
 
         /// <summary>
         /// Reads the ambient context at construction, so AutoHotKeyContext must be filled in before

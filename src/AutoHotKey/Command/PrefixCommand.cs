@@ -1,4 +1,4 @@
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {

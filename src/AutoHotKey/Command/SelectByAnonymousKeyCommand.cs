@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using TelviLor.SSMSExtensions.Common;
-using AutoHotKey.NetForum;
+using NetForumBuddy;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {

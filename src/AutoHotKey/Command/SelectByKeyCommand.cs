@@ -1,6 +1,6 @@
 using System;
 using static System.Environment;
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {

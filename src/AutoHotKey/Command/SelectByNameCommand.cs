@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 using System;
 using System.Linq;
-using AutoHotKey.NetForum;
+using NetForumBuddy;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command {
     [HotKeyCommand("Select By Name", HotKeyCommandCategory.PartialStatement, "Generates a SELECT statement for the prefix specified table, building a WHERE clause for \"name\", \"code\" and \"title\" columns. Re-executing this command will iterate through \"name\" columns first, then \"code\" columns and finally \"title\" columns. Each group of columns is ordered by mdc_sort_order.", "n{prefix}")]

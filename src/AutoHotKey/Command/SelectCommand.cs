@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using static System.Environment;
-using AutoHotKey.NetForum;
+using NetForumBuddy.NetForum;
 
 namespace AutoHotKey.Command
 {

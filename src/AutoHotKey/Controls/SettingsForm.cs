@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using NetForumBuddy;
 
 namespace AutoHotKey.Controls {
     public class SettingsForm : Form {
