@@ -234,12 +234,20 @@ namespace AutoHotKey
 					BeginCacheingNetForumConfiguration(() =>
 					{
 						// This callback runs on the dialog's monitor thread, not the UI thread;
-						// ExecuteHotKeyCommand switches back before touching the editor.
-						if (_netForumConfigurationManager.TryGetConfiguration(AutoHotKeyContext.SqlConnectionInfo, out netForumConfiguration))
+						// ExecuteHotKeyCommand switches back before touching the editor. An error here
+						// would end the process, so it goes to the status bar instead.
+						try
 						{
-							AutoHotKeyContext.NetForumConfiguration = netForumConfiguration;
-							_command = (HotKeyCommand)Activator.CreateInstance(hotKeyCommandType);
-							_ = JoinableTaskFactory.RunAsync(async () => await ExecuteHotKeyCommand(textSelection));
+							if (_netForumConfigurationManager.TryGetConfiguration(AutoHotKeyContext.SqlConnectionInfo, out netForumConfiguration))
+							{
+								AutoHotKeyContext.NetForumConfiguration = netForumConfiguration;
+								_command = (HotKeyCommand)Activator.CreateInstance(hotKeyCommandType);
+								_ = JoinableTaskFactory.RunAsync(async () => await ExecuteHotKeyCommand(textSelection));
+							}
+						}
+						catch (Exception ex)
+						{
+							_ = JoinableTaskFactory.RunAsync(() => SetStatusBarText(ex));
 						}
 					});
 				}

@@ -52,8 +52,8 @@ namespace AutoHotKey
 				Thread.Sleep(1000);
 			}
 
-			// Hide is called from the monitor thread, not the thread that owns the form.
-			Hide();
+			// Hide runs on the thread that owns the form; called from this thread it can hang.
+			Invoke((Action)Hide);
 			_onCompleteAction?.Invoke();
 		}
 
