@@ -9,7 +9,7 @@ using Process = System.Diagnostics.Process;
 
 namespace AutoHotKey.Updater {
     public static class NetForumBuddyUpdater {
-        private const string ReleasesUrl = "https://netforum-buddy.example/releases/";
+        private static readonly string ReleasesUrl = Environment.GetEnvironmentVariable("NETFORUM_BUDDY_RELEASES_URL") ?? "https://netforum-buddy.example/releases/";
         private const string ReleaseFileNamePrefix = "NetFORUM_Buddy_Installer_";
         private const string ReleaseFileNameSuffix = ".exe";
         /// <summary>
