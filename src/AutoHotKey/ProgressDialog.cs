@@ -52,8 +52,9 @@ namespace AutoHotKey
 				Thread.Sleep(1000);
 			}
 
-			// Hide runs on the thread that owns the form; called from this thread it can hang.
-			Invoke((Action)Hide);
+			// Closed on the thread that owns the form: called from this thread it can hang, and a
+			// hidden (not closed) modal dialog can leave the window under it disabled.
+			Invoke((Action)Close);
 			_onCompleteAction?.Invoke();
 		}
 
