@@ -290,6 +290,9 @@ namespace AutoHotKey
 				return;
 			}
 
+			// Empty output leaves the editor text untouched, as a custom command gives on a repeat.
+			if (string.IsNullOrEmpty(commandOutput)) return;
+
 			if (!string.IsNullOrEmpty(_command.PostExecutionText))
 			{
 				commandOutput += _command.PostExecutionText;

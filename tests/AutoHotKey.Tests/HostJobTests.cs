@@ -148,6 +148,9 @@ namespace AutoHotKey.Tests
             _host.Type("\t");
             Assert.Equal("select count(*) from co_individual (nolock) where  and ind_delete_flag = 0", _host.Text);
             Assert.Equal("select count(*) from co_individual (nolock) where ".Length + 1, _host.Cursor);
+            // A repeat Tab runs the command again; its empty output leaves the text as it is.
+            _host.Ui(() => _host.Host.Editor.KeyPress('\t'));
+            Assert.Equal("select count(*) from co_individual (nolock) where  and ind_delete_flag = 0", _host.Text);
         }
 
         [Fact]
