@@ -28,7 +28,9 @@ namespace SsmsHost
         private readonly ToolStripStatusLabel _statusLabel = new ToolStripStatusLabel("Ready");
         private readonly MenuStrip _menu = new MenuStrip();
         private readonly TaskCompletionSource<bool> _loaded = new TaskCompletionSource<bool>();
-        private bool _outputPending;
+        private bool _changed;
+        private bool _changeWritePosted;
+        private (int, int) _shownSelection;
 
         public HostForm(string server, string database, string user, string password)
         {
@@ -46,16 +48,49 @@ namespace SsmsHost
             ServiceCache.ScriptFactory.CurrentlyActiveWndConnectionInfo = new CurrentlyActiveWndConnectionInfo(uiConnectionInfo);
             _connectionString = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, UserID = user, Password = password, ConnectTimeout = 5 }.ConnectionString;
 
+            // As the shell does, an exception from the package's UI is reported instead of ending the host.
+            Application.ThreadException += (sender, e) => StatusText = "Command failed: " + e.Exception.Message;
+
             Editor = new TextEditor();
-            Editor.Changed += () => WriteState("change");
+            // A change outside a key, such as a command finishing after the configuration capture.
+            Editor.Changed += () =>
+            {
+                _changed = true;
+                if (_changeWritePosted || !IsHandleCreated)
+                    return;
+                _changeWritePosted = true;
+                BeginInvoke((Action)(() =>
+                {
+                    _changeWritePosted = false;
+                    if (_changed)
+                        WriteState("change");
+                }));
+            };
             _editorBox.KeyPress += (sender, e) =>
             {
                 e.Handled = true;
-                Editor.MoveCaret(_editorBox.SelectionStart, _editorBox.SelectionStart + _editorBox.SelectionLength);
-                Editor.KeyPress(e.KeyChar);
-                WriteState("key " + (e.KeyChar == '\t' ? (ModifierKeys == Keys.Shift ? "Shift+Tab" : "Tab") : ((int)e.KeyChar).ToString("x2")));
+                if (!char.IsControl(e.KeyChar) || "\r\b".IndexOf(e.KeyChar) >= 0)
+                    TypeKey(e.KeyChar);
             };
-            _editorBox.PreviewKeyDown += (sender, e) => e.IsInputKey |= e.KeyCode == Keys.Tab;
+            // Tab is taken on key down: Mono's box moves its caret for it before KeyPress, and gives
+            // Shift+Tab no KeyPress at all (SSMS hands that to the package as a Tab with Shift down).
+            _editorBox.KeyDown += (sender, e) =>
+            {
+                if (e.KeyCode == Keys.Tab)
+                {
+                    e.Handled = e.SuppressKeyPress = true;
+                    TypeKey('\t');
+                }
+            };
+        }
+
+        private void TypeKey(char key)
+        {
+            // The editor's caret stays as the package left it unless the user moved the box's caret.
+            if ((_editorBox.SelectionStart, _editorBox.SelectionLength) != _shownSelection)
+                Editor.MoveCaret(_editorBox.SelectionStart, _editorBox.SelectionStart + _editorBox.SelectionLength);
+            Editor.KeyPress(key);
+            WriteState("key " + (key == '\t' ? (ModifierKeys == Keys.Shift ? "Shift+Tab" : "Tab") : ((int)key).ToString("x2")));
         }
 
         public TextEditor Editor { get; }
@@ -173,22 +208,19 @@ namespace SsmsHost
 
         /// <summary>
         /// Shows the editor's text and caret, and writes them with the status text to standard
-        /// output, once for a burst of changes.
+        /// output.
         /// </summary>
         private void WriteState(string reason)
         {
-            if (_outputPending || !IsHandleCreated)
+            if (!IsHandleCreated)
                 return;
-            _outputPending = true;
-            BeginInvoke((Action)(() =>
-            {
-                _outputPending = false;
-                _editorBox.Text = Editor.Text;
-                _editorBox.Select(Math.Min(Editor.Anchor.Offset, Editor.Active.Offset), Math.Abs(Editor.Anchor.Offset - Editor.Active.Offset));
-                Console.WriteLine("[" + reason + "] cursor=" + Editor.Active.AbsoluteCharOffset + " status=" + StatusText);
-                Console.WriteLine(Editor.Text.Insert(Editor.Active.Offset, "<|>"));
-                Console.WriteLine("----");
-            }));
+            _changed = false;
+            _editorBox.Text = Editor.Text;
+            _editorBox.Select(Math.Min(Editor.Anchor.Offset, Editor.Active.Offset), Math.Abs(Editor.Anchor.Offset - Editor.Active.Offset));
+            _shownSelection = (_editorBox.SelectionStart, _editorBox.SelectionLength);
+            Console.WriteLine("[" + reason + "] cursor=" + Editor.Active.AbsoluteCharOffset + " status=" + StatusText);
+            Console.WriteLine(Editor.Text.Insert(Editor.Active.Offset, "<|>"));
+            Console.WriteLine("----");
         }
     }
 }
