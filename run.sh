@@ -18,7 +18,7 @@ for package in mono-complete xvfb xauth xclip; do
 done
 if [ ${#missing[@]} -gt 0 ]; then
   apt-get update
-  DEBIAN_FRONTEND=noninteractive apt-get install -y --no-install-recommends "${missing[@]}"
+  DEBIAN_FRONTEND=noninteractive apt-get install -y "${missing[@]}"
 fi
 
 dotnet build NetForumBuddy.slnx -nologo -v q
