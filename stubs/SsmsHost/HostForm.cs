@@ -48,7 +48,8 @@ namespace SsmsHost
             ServiceCache.ScriptFactory.CurrentlyActiveWndConnectionInfo = new CurrentlyActiveWndConnectionInfo(uiConnectionInfo);
             _connectionString = new SqlConnectionStringBuilder { DataSource = server, InitialCatalog = database, UserID = user, Password = password, ConnectTimeout = 5 }.ConnectionString;
 
-            // As the shell does, an exception from the package's UI is reported instead of ending the host.
+            // As the shell does, an exception from a command or the package's UI is reported instead of
+            // ending the host.
             Application.ThreadException += (sender, e) => StatusText = "Command failed: " + e.Exception.Message;
 
             Editor = new TextEditor();
@@ -95,10 +96,6 @@ namespace SsmsHost
 
         public TextEditor Editor { get; }
 
-        public AutoHotKeyPackage Package { get; private set; }
-
-        public OleMenuCommandService MenuCommandService { get; private set; }
-
         /// <summary>
         /// Completes when the package has run InitializeAsync.
         /// </summary>
@@ -122,13 +119,13 @@ namespace SsmsHost
             try
             {
                 var services = new ServiceContainer();
-                MenuCommandService = new OleMenuCommandService(services);
-                services.AddService(typeof(IMenuCommandService), MenuCommandService);
+                var menuCommandService = new OleMenuCommandService(services);
+                services.AddService(typeof(IMenuCommandService), menuCommandService);
                 services.AddService(typeof(DTE), ComObject.Wrap<EnvDTE80.DTE2>(new Dte(this, Editor)));
 
-                Package = new AutoHotKeyPackage();
-                await Package.LoadAsync(services);
-                AddPackageMenu(Package.GetType());
+                var package = new AutoHotKeyPackage();
+                await package.LoadAsync(services);
+                AddPackageMenu(package.GetType(), menuCommandService);
                 Console.WriteLine("package loaded");
                 _loaded.SetResult(true);
             }
@@ -136,23 +133,6 @@ namespace SsmsHost
             {
                 Console.WriteLine("package failed to load: " + ex);
                 _loaded.SetException(ex);
-            }
-        }
-
-        /// <summary>
-        /// Invokes a menu command through the command service, as a click on its menu item does. An
-        /// exception from the command is reported instead of ending the host.
-        /// </summary>
-        public void InvokeCommand(CommandID commandId)
-        {
-            try
-            {
-                if (!MenuCommandService.GlobalInvoke(commandId))
-                    StatusText = "No command " + commandId;
-            }
-            catch (Exception ex)
-            {
-                StatusText = "Command failed: " + (ex.InnerException ?? ex).Message;
             }
         }
 
@@ -184,9 +164,10 @@ namespace SsmsHost
 
         /// <summary>
         /// Builds the menu from the command table the package names in ProvideMenuResource, as the
-        /// shell merges it; this stand-in reads the .vsct source that the resource holds.
+        /// shell merges it; this stand-in reads the .vsct source that the resource holds. A click
+        /// invokes the command through the command service by its set and id.
         /// </summary>
-        private void AddPackageMenu(Type packageType)
+        private void AddPackageMenu(Type packageType, OleMenuCommandService menuCommandService)
         {
             var resourceName = packageType.GetCustomAttribute<ProvideMenuResourceAttribute>().ResourceID;
             XNamespace ns = "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable";
@@ -201,7 +182,11 @@ namespace SsmsHost
                 var guidSymbol = symbols[(string)button.Attribute("guid")];
                 var idSymbol = guidSymbol.Elements(ns + "IDSymbol").First(x => (string)x.Attribute("name") == (string)button.Attribute("id"));
                 var commandId = new CommandID(new Guid((string)guidSymbol.Attribute("value")), Convert.ToInt32((string)idSymbol.Attribute("value"), 16));
-                menu.DropDownItems.Add((string)button.Descendants(ns + "ButtonText").First(), null, (sender, e) => InvokeCommand(commandId));
+                menu.DropDownItems.Add((string)button.Descendants(ns + "ButtonText").First(), null, (sender, e) =>
+                {
+                    if (!menuCommandService.GlobalInvoke(commandId))
+                        StatusText = "No command " + commandId;
+                });
             }
             _menu.Items.Add(menu);
         }
