@@ -142,8 +142,8 @@ namespace AutoHotKey
 				Type hotKeyCommandType = null;
 				HotKeyCommandAttribute commandAttribute = null;
 
-				// True when the cursor still sits at the end of the last inserted text, so Tab
-				// cycles to another result instead of reading a new trigger word.
+				// True when the cursor still sits where the last run left it (inside the text after a
+				// <Cursor> marker), so Tab cycles to another result instead of reading a new trigger word.
 				bool reExecuteCommand = ShouldReExecuteCommand(textSelection);
 				if (!reExecuteCommand)
 				{

@@ -22,7 +22,7 @@ namespace AutoHotKey.Command
         {
             Type typeOfHotKeyCommand = typeof(HotKeyCommand);
             // Only concrete subclasses are collected. Those without HotKeyCommandAttribute are
-            // skipped below, so no trigger text can ever select them.
+            // skipped below; of them only CustomCommand is selected, by a commands.json trigger.
             HotKeyCommandTypes = typeof(HotKeyCommand).Assembly
                 .GetTypes()
                 .Where(type => type.IsClass && !type.IsAbstract && type.IsSubclassOf(typeOfHotKeyCommand))
