@@ -34,7 +34,9 @@ namespace AutoHotKey.Tests
             var created = new TaskCompletionSource<HostForm>();
             var uiThread = new Thread(() =>
             {
-                var host = new HostForm(Server, "netforum", "sa", "stand-in");
+                HostForm host;
+                try { host = new HostForm(Server, "netforum", "sa", "stand-in"); }
+                catch (Exception exception) { created.SetException(exception); return; }
                 created.SetResult(host);
                 Application.Run(host);
             });
@@ -101,31 +103,37 @@ namespace AutoHotKey.Tests
         public void SetClipboard(string text) => Ui(() => { if (text == null) Clipboard.Clear(); else Clipboard.SetText(text); });
 
         /// <summary>
-        /// Clicks the item of the package's menu; a dialog it opens is left for CloseDialog.
+        /// Clicks the item of the package's menu once no modal dialog (such as the progress dialog,
+        /// which closes up to a second after its work) disables the window; a dialog it opens is
+        /// left for CloseDialog.
         /// </summary>
         public void Menu(string text)
         {
             WaitFor(() => Host.IsHandleCreated, direct: true);
+            WaitFor(() => Host.Enabled);
             Host.BeginInvoke((Action)(() => Host.MainMenuStrip.Items.Cast<ToolStripMenuItem>().SelectMany(x => x.DropDownItems.Cast<ToolStripItem>()).Single(x => x.Text == text).PerformClick()));
         }
 
         /// <summary>
         /// Waits for a dialog, returns its title and texts, then closes it. An optional action runs
-        /// on the dialog first.
+        /// on the dialog first. Returns once its modal loop has ended: Mono's loop looks for the
+        /// close only after a window message, which a repaint of the host supplies.
         /// </summary>
         public string CloseDialog(Action<Form> act = null)
         {
             Form dialog = null;
             WaitFor(() => (dialog = Application.OpenForms.Cast<Form>().ToList().FirstOrDefault(x => x != Host && x.Visible && x.Name != "ProgressDialog")) != null, direct: !Host.IsHandleCreated);
-            return Ui(() =>
+            var text = Ui(() =>
             {
                 var message = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(dialog);
-                var text = string.Join(" | ", new[] { dialog.Text, message }.Concat(Controls(dialog).SelectMany(Texts)).Where(x => x != null && x.ToString().Length > 0));
+                var texts = string.Join(" | ", new[] { dialog.Text, message }.Concat(Controls(dialog).SelectMany(Texts)).Where(x => x != null && x.ToString().Length > 0));
                 act?.Invoke(dialog);
                 if (dialog.Visible)
                     dialog.Close();
-                return text;
+                return texts;
             });
+            WaitFor(() => { Host.Invalidate(); return !dialog.Modal; });
+            return text;
         }
 
         public static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(Controls(x)));
