@@ -21,8 +21,11 @@ namespace AutoHotKey.Command
                     .ToList();
             }
 
-            // Iteration 1 uses index 0; with 3 matches, iteration 4 wraps back to 0. With no
-            // matching column the count is zero and the modulo throws.
+            // With no matching column there is nothing to insert.
+            if (_columnsMatchingInitialTriggerText.Count == 0)
+                return string.Empty;
+
+            // Iteration 1 uses index 0; with 3 matches, iteration 4 wraps back to 0.
             int cycleIndex = (iteration - 1) % _columnsMatchingInitialTriggerText.Count;
 
             return _columnsMatchingInitialTriggerText[cycleIndex].Name;
