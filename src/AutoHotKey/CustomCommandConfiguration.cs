@@ -19,7 +19,7 @@ namespace AutoHotKey
     public class CustomCommandDefinitionValidation
     {
         /// <summary>
-        /// The "*" quantifier lets an empty trigger pass, while a null trigger makes IsMatch throw.
+        /// The "*" quantifier lets an empty trigger pass; a missing (null) trigger is invalid.
         /// </summary>
         private static readonly Regex _triggerRegex = new Regex("^[a-zA-Z0-9]*$");
         
@@ -32,7 +32,7 @@ namespace AutoHotKey
             Definition = definition;
             Valid = true;
 
-            if (!_triggerRegex.IsMatch(definition.Trigger))
+            if (definition.Trigger == null || !_triggerRegex.IsMatch(definition.Trigger))
                 Invalidate($"'{definition.Trigger}' is an invalid trigger, it should only contain alphanumeric characters");
         }
 
@@ -65,9 +65,10 @@ namespace AutoHotKey
                     CustomCommandDefinitionValidation validation = new CustomCommandDefinitionValidation(definition);
 
                     // Invalid definitions are still recorded in Validations so their messages can
-                    // be shown, but they never become reachable by trigger.
+                    // be shown, but they never become reachable by trigger. Of two definitions with
+                    // the same trigger the later one is kept.
                     if (validation.Valid)
-                        _definitionDictionary.Add(definition.Trigger, definition);
+                        _definitionDictionary[definition.Trigger] = definition;
 
                     Validations.Add(validation);
                 }

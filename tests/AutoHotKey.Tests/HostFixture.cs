@@ -17,7 +17,8 @@ namespace AutoHotKey.Tests
     /// <summary>
     /// One SSMS stand-in window with the package loaded, on its own UI thread, connected to the
     /// SQL Server stand-in's netforum database; its app-data folder is a fresh temporary one with a
-    /// commands.json. Shared by every test, since the package's managers are static.
+    /// commands.json (a definition without a trigger, a trigger given twice, an invalid trigger).
+    /// Shared by every test, since the package's managers are static.
     /// </summary>
     public class HostFixture : IDisposable
     {
@@ -29,7 +30,7 @@ namespace AutoHotKey.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             AppDataFolder = Path.Combine(configHome, "TelviLor.SSMS.Extensions", "AutoHotKey");
             Directory.CreateDirectory(AppDataFolder);
-            File.WriteAllText(Path.Combine(AppDataFolder, "commands.json"), "{ \"Commands\": [ { \"Trigger\": \"cnt\", \"Sql\": \"select count(*) from co_individual (nolock) where <Cursor> and ind_delete_flag = 0\" }, { \"Trigger\": \"bad-one\", \"Sql\": \"select 1\" } ] }");
+            File.WriteAllText(Path.Combine(AppDataFolder, "commands.json"), "{ \"Commands\": [ { \"Sql\": \"select 0\" }, { \"Trigger\": \"cnt\", \"Sql\": \"select 1\" }, { \"Trigger\": \"cnt\", \"Sql\": \"select count(*) from co_individual (nolock) where <Cursor> and ind_delete_flag = 0\" }, { \"Trigger\": \"bad-one\", \"Sql\": \"select 1\" } ] }");
 
             var created = new TaskCompletionSource<HostForm>();
             var uiThread = new Thread(() =>
