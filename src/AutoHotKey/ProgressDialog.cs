@@ -36,10 +36,11 @@ namespace AutoHotKey
 
 		public void Start()
 		{
-			// Both threads start before ShowDialog, which blocks the caller until the form is
-			// hidden or closed.
+			// The worker starts before ShowDialog, which blocks the caller until the form is
+			// closed; the monitor starts once the form is shown, so it never closes a form not yet
+			// shown.
 			_workerThread.Start();
-			_monitorThread.Start();
+			Shown += (sender, eventArgs) => _monitorThread.Start();
 			ShowDialog();
 		}
 

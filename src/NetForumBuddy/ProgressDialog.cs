@@ -43,9 +43,10 @@ namespace NetForumBuddy
         public void Start()
         {
             _workerThread.Start();
-            _monitorThread.Start();
-            // The worker and monitor threads start before ShowDialog, because ShowDialog blocks
-            // until the dialog closes.
+            Shown += (sender, eventArgs) => _monitorThread.Start();
+            // The worker thread starts before ShowDialog, because ShowDialog blocks until the
+            // dialog closes; the monitor starts once the dialog is shown, so it never closes a
+            // dialog not yet shown.
             ShowDialog();
         }
 
@@ -58,8 +59,8 @@ namespace NetForumBuddy
                 Thread.Sleep(1000);
             }
 
-            // Called from the monitor thread, not the UI thread.
-            Hide();
+            // Closed on the UI thread that owns the form, not on the monitor thread.
+            Invoke((Action)Close);
 
             // The completion action runs on the monitor thread, so any UI work inside it must
             // marshal back to the UI thread itself.
