@@ -46,6 +46,12 @@ namespace AutoHotKey.Tests
             Assert.Equal("ind_add_date", _host.Text);
             _host.Type("\t");
             Assert.Equal("ind_add_user", _host.Text);
+
+            // No matching column: the Tab is taken and the text stays as it is.
+            _host.Reset("ind_zz");
+            _host.Ui(() => _host.Host.Editor.KeyPress('\t'));
+            Assert.Equal("ind_zz", _host.Text);
+            Assert.Equal("", _host.Status);
         }
 
         [Fact]
@@ -144,6 +150,7 @@ namespace AutoHotKey.Tests
         public void CustomCommandTriggerComesBeforeTablePrefixesAndPlacesTheCursor()
         {
             Assert.Contains("'bad-one' is an invalid trigger", _host.LoadDialogText);
+            Assert.Contains("'' is an invalid trigger", _host.LoadDialogText);
             _host.Reset("cnt");
             _host.Type("\t");
             Assert.Equal("select count(*) from co_individual (nolock) where  and ind_delete_flag = 0", _host.Text);
@@ -198,6 +205,13 @@ namespace AutoHotKey.Tests
             var capturedAt = File.GetLastWriteTimeUtc(cacheFile);
             _host.Menu("Reload Configuration");
             _host.WaitFor(() => File.GetLastWriteTimeUtc(cacheFile) > capturedAt);
+
+            // Work that ends before the dialog is shown still closes it and completes.
+            var completed = new System.Threading.ManualResetEventSlim();
+            _host.WaitFor(() => _host.Host.Enabled);
+            _host.Host.BeginInvoke((Action)(() => new ProgressDialog("Loading", "", () => { }, completed.Set).Start()));
+            Assert.True(completed.Wait(TimeSpan.FromSeconds(10)), "the progress dialog did not complete");
+            _host.WaitFor(() => _host.Host.Enabled);
         }
 
         [Fact]
