@@ -16,7 +16,7 @@ while (true)
     var fileName = Path.GetFileName(context.Request.Url!.AbsolutePath);
     var filePath = Path.Combine(folder, fileName);
     byte[] body;
-    if (fileName.Length == 0)
+    if (fileName.Length == 0 && Directory.Exists(folder))
     {
         var links = Directory.GetFiles(folder, "NetFORUM_Buddy_Installer_*.exe").Select(Path.GetFileName).OrderBy(x => x)
             .Select(x => $"<li><a href=\"/releases/{x}\">{x}</a></li>");

@@ -21,10 +21,13 @@ namespace AutoHotKey.Tests
         [Fact]
         public void NewerInstallerIsOfferedAndOlderOnesAreNot()
         {
+            // An installer whose name is no version is passed over.
+            var folder = Environment.GetEnvironmentVariable("NETFORUM_BUDDY_RELEASES_FOLDER");
+            File.WriteAllText(Path.Combine(folder, "NetFORUM_Buddy_Installer_beta.exe"), "");
             _host.Menu("Check For Update");
             Assert.Contains("NetFORUM Buddy 1.1.0.0 is available, you are on 1.0.0.0", _host.CloseDialog());
 
-            var newer = Path.Combine(Environment.GetEnvironmentVariable("NETFORUM_BUDDY_RELEASES_FOLDER"), "NetFORUM_Buddy_Installer_1.1.0.0.exe");
+            var newer = Path.Combine(folder, "NetFORUM_Buddy_Installer_1.1.0.0.exe");
             File.Move(newer, newer + ".hidden");
             try
             {
@@ -34,6 +37,18 @@ namespace AutoHotKey.Tests
             finally
             {
                 File.Move(newer + ".hidden", newer);
+            }
+
+            // A release page that cannot be read is reported, not taken for the latest version.
+            Directory.Move(folder, folder + ".gone");
+            try
+            {
+                _host.Menu("Check For Update");
+                Assert.Contains("Could not check for a new version: The remote server returned an error: (404) Not Found.", _host.CloseDialog());
+            }
+            finally
+            {
+                Directory.Move(folder + ".gone", folder);
             }
         }
     }

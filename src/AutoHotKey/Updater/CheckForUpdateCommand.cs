@@ -86,18 +86,16 @@ namespace AutoHotKey.Updater {
             ThreadHelper.ThrowIfNotOnUIThread();
             System.Version version;
             try {
-                // Network, parsing or comparison failures are swallowed inside TryFindNewVersion
-                // and reported as no new version.
+                // A release page that cannot be read or parsed throws, and is reported below.
                 var newVersionExists = NetForumBuddyUpdater.TryFindNewVersion(out version);
                 if (newVersionExists) {
                     _form.SetVersion(version);
                     _form.ShowDialog();
                 } else {
-                    // Also shown when the release page could not be reached, since that path
-                    // reports false too.
                     MessageBox.Show("You are on the latest version of NetFORUM Buddy", "NetFORUM Buddy - Update", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
-            } catch (Exception) {
+            } catch (Exception ex) {
+                MessageBox.Show("Could not check for a new version: " + ex.Message, "NetFORUM Buddy - Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
 

@@ -20,21 +20,20 @@ namespace AutoHotKey.Updater {
 
         public static bool TryFindNewVersion(out Version version) {
             version = null;
-            try {
-                var latestVersion = FindLatestVersion();
-                if (latestVersion == null) {
-                    return false;
-                }
-                var currentVersion = typeof(NetForumBuddyUpdater).Assembly.GetName().Version;
+            // A release page that cannot be read throws to the caller rather than counting as no
+            // update.
+            var latestVersion = FindLatestVersion();
+            if (latestVersion == null) {
+                return false;
+            }
+            var currentVersion = typeof(NetForumBuddyUpdater).Assembly.GetName().Version;
 
-                // Compared against this assembly's version; equal or older listings count as no
-                // update.
-                var newVersionExists = latestVersion > currentVersion;
-                if (newVersionExists) {
-                    version = latestVersion;
-                    return true;
-                }
-            } catch {
+            // Compared against this assembly's version; equal or older listings count as no
+            // update.
+            var newVersionExists = latestVersion > currentVersion;
+            if (newVersionExists) {
+                version = latestVersion;
+                return true;
             }
             return false;
         }
@@ -77,10 +76,9 @@ namespace AutoHotKey.Updater {
                     var html = reader.ReadToEnd();
 
                     foreach (Match match in ReleasesRegex.Matches(html)) {
-                        if (match.Success) {
-                            // A captured text that is not a valid version throws, which aborts the
-                            // whole lookup instead of skipping the entry.
-                            versions.Add(new Version(match.Groups[1].Value));
+                        // A captured text that is not a valid version is skipped.
+                        if (match.Success && Version.TryParse(match.Groups[1].Value, out var version)) {
+                            versions.Add(version);
                         }
                     };
                 }
