@@ -38,6 +38,9 @@ namespace AutoHotKey.Tests
             Assert.Equal("isnull(ind_change_date, ind_add_date) desc", table.OrderByRevisionDateClause);
             Assert.Equal("ind_delete_flag", table.DeleteFlagColumn.Name);
             Assert.True(configuration.TryGetNetForumTableByExtenderName("co_individual_ext", out _));
+            // Built again from its own data, the extender key is not added twice.
+            new NetForumConfiguration(configuration.ToData());
+            Assert.Equal(table.ExtenderForeignKey, table.ForeignKeys.Single());
 
             Assert.False(address.HasExtender);
             Assert.Null(address.ExtenderJoinStatement);

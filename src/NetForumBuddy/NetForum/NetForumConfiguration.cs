@@ -66,9 +66,9 @@ namespace NetForumBuddy.NetForum
                 if (table.Columns != null)
                     table.Columns = table.Columns.OrderBy(x => x.Name).ToList();
 
-                // Inserting mutates the table objects passed in, so building two configurations
-                // from the same data inserts the extender key twice.
-                if (table.HasExtender)
+                // Inserting mutates the table objects passed in, so a key already there (data built
+                // into a configuration before, or saved from ToData) is not inserted again.
+                if (table.HasExtender && !table.ForeignKeys.Contains(table.ExtenderForeignKey))
                     table.ForeignKeys.Insert(0, table.ExtenderForeignKey);
             }
 
@@ -120,7 +120,6 @@ namespace NetForumBuddy.NetForum
         public NetForumConfigurationData ToData()
         {
             // Returns the live sorted list, not a copy, including any inserted extender keys.
-            // Saving and reloading this data inserts those keys again.
             return new NetForumConfigurationData
             {
                 Version = Version,
@@ -134,8 +133,8 @@ namespace NetForumBuddy.NetForum
 
         public override string ToString()
         {
-            // The hour and minute are not zero-padded, so 9:05 AM appears as "9:5 AM".
-            return $"{Server}.{DatabaseName} - {CaptureDate:M/d/yyyy h:m tt}";
+            // The hour is not zero-padded, the minute is, so 9:05 AM appears as "9:05 AM".
+            return $"{Server}.{DatabaseName} - {CaptureDate:M/d/yyyy h:mm tt}";
         }
     }
 }
