@@ -46,9 +46,9 @@ namespace AutoHotKey {
         /// </summary>
         private static string CaseKeywordAccordingToSetting(string keyword) {
             if (NetForumBuddySettingsManager.Current.UppercaseKeywords == true) {
-                return keyword.ToUpper();
+                return keyword.ToUpperInvariant();
             }
-            return keyword.ToLower();
+            return keyword.ToLowerInvariant();
         }
     }
 }

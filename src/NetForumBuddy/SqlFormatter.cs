@@ -242,8 +242,8 @@ namespace NetForumBuddy
         private static string CaseKeywordAccordingToSetting(string keyword)
         {
             // Called on every property read, so a change to the setting takes effect on the next
-            // fragment built. ToUpper and ToLower use the current culture.
-            return NetForumBuddySettingsManager.Current.UppercaseKeywords ? keyword.ToUpper() : keyword.ToLower();
+            // fragment built. The invariant culture keeps the letter i a plain I under any culture.
+            return NetForumBuddySettingsManager.Current.UppercaseKeywords ? keyword.ToUpperInvariant() : keyword.ToLowerInvariant();
         }
     }
 }
