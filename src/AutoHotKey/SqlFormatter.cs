@@ -52,9 +52,7 @@ namespace AutoHotKey {
         }
 
         public static string Select(NetForumTable netForumTable, int? top, params string[] columns) {
-            // The columns argument is not passed on, so this overload always produces a star
-            // select.
-            var select = Select(netForumTable.Name, top);
+            var select = Select(netForumTable.Name, top, columns);
             if (netForumTable.HasExtender) {
                 // The extender is joined on primary key = primary key plus "_ext", e.g. "abc_key =
                 // abc_key_ext".

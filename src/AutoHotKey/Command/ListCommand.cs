@@ -19,7 +19,7 @@ namespace AutoHotKey.Command
             var items = Clipboard
                 .GetText()
                 .Split(delimiterChars, StringSplitOptions.RemoveEmptyEntries)
-                .Select(x => "'" + x.Trim() + "'");
+                .Select(x => "'" + x.Trim().Replace("'", "''") + "'");
 
             // For example, "a, b" becomes ('a', 'b').
             return "(" + string.Join(", ", items) + ")";

@@ -41,7 +41,6 @@ namespace AutoHotKey.Controls
             this.lblTitle.Size = new System.Drawing.Size(124, 17);
             this.lblTitle.TabIndex = 1;
             this.lblTitle.Text = "NetFORUM Buddy";
-            this.lblTitle.Click += new System.EventHandler(this.lnkTelviLor_Click);
             // 
             // lblVersion
             // 
