@@ -210,7 +210,8 @@ namespace AutoHotKey
 					_iteration = 1;
 				}
 
-				AutoHotKeyContext.CommandAttribute = commandAttribute;
+				// A repeat keeps the attribute of the run it repeats.
+				if (!reExecuteCommand) AutoHotKeyContext.CommandAttribute = commandAttribute;
 				AutoHotKeyContext.SqlConnectionInfo = sqlConnectionInfo;
 				// Taken from the start of the replaced range, so on a repeat it is the text before
 				// the first inserted output.

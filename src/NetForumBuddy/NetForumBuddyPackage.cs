@@ -88,12 +88,11 @@ namespace NetForumBuddy
             var oldBuildsRemoved = false;
 
             // Each pass deletes only the first outdated configuration and then queries again. The
-            // loop ends when none are left, and it repeats if the dialog reports that a deletion
-            // failed.
+            // loop ends when none are left, or when the dialog reports that a deletion failed.
             while (!oldBuildsRemoved)
             {
                 var oldBuilds = _netForumConfigurationManager.NetForumConfigurations.Where(x => x.Version.Build < CustomQueryManager.MinimumRequiredBuildVersion).ToArray();
-                oldBuildsRemoved = oldBuilds.Length == 0 || ProgressDialog.RunTask("Rebuilding Cached NetFORUM Definitions", "The cached NetFORUM is for a version of NetFORUM that is out of date and is no longer supported.  These caches are being rebuild now, this may take up to 30 seconds depending on the age of the cached data.", () => _netForumConfigurationManager.DeleteConfiguration(oldBuilds.First().SqlConnectionInfo));
+                oldBuildsRemoved = oldBuilds.Length == 0 || !ProgressDialog.RunTask("Rebuilding Cached NetFORUM Definitions", "The cached NetFORUM is for a version of NetFORUM that is out of date and is no longer supported.  These caches are being rebuild now, this may take up to 30 seconds depending on the age of the cached data.", () => _netForumConfigurationManager.DeleteConfiguration(oldBuilds.First().SqlConnectionInfo));
             }
         }
 
@@ -189,7 +188,8 @@ namespace NetForumBuddy
                     _iteration = 1;
                 }
 
-                NetForumBuddyContext.TriggerSyntax = triggerSyntax;
+                // A repeat keeps the trigger syntax of the run it repeats.
+                if (!shouldReExecuteCommand) NetForumBuddyContext.TriggerSyntax = triggerSyntax;
                 NetForumBuddyContext.SqlConnectionInfo = connInfo;
 
                 // Text before the trigger word gives commands the query context that comes before
