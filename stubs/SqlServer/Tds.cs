@@ -12,10 +12,10 @@ class Tds(TcpClient client)
     public static string ConnectionString(string catalog) => $"Data Source={catalog};Mode=Memory;Cache=Shared";
     static readonly byte[] Collation = [0x09, 0x04, 0xD0, 0x00, 0x34]; // SQL_Latin1_General_CP1_CI_AS
     readonly NetworkStream net = client.GetStream();
-    readonly MemoryStream o = new(); // the reply being built
+    readonly MemoryStream reply = new();
     SqliteConnection db;
     int packetSize = 4096, pos;
-    byte[] m; // the request being read
+    byte[] request;
 
     public void Run()
     {
@@ -27,7 +27,7 @@ class Tds(TcpClient client)
                 {
                     case 0x12: Prelogin(); break;
                     case 0x10: Login(); break;
-                    case 0x01: Execute(Encoding.Unicode.GetString(m[BitConverter.ToInt32(m)..]), [], false); break; // after ALL_HEADERS
+                    case 0x01: Execute(Encoding.Unicode.GetString(request[BitConverter.ToInt32(request)..]), [], false); break; // after ALL_HEADERS
                     case 0x03: Rpc(); break;
                     case 0x06: Done(0xFD, 0x20, 0); break; // attention: the reply is already out, acknowledge it
                     default: Error(50000, $"TDS message type {type} is not supported"); Done(0xFD, 2, 0); break;
@@ -47,7 +47,7 @@ class Tds(TcpClient client)
             if (!Fill(data)) break;
             body.Write(data);
             if ((h[1] & 2) != 0) body.SetLength(0); // the client dropped this message
-            else if ((h[1] & 1) != 0) { (m, pos) = (body.ToArray(), 0); return h[0]; }
+            else if ((h[1] & 1) != 0) { (request, pos) = (body.ToArray(), 0); return h[0]; }
         }
         return 0;
     }
@@ -61,13 +61,13 @@ class Tds(TcpClient client)
 
     void Send()
     {
-        var data = o.ToArray();
+        var data = reply.ToArray();
         for (int at = 0, id = 1, n; at < data.Length; at += n, id++)
         {
             n = Math.Min(packetSize - 8, data.Length - at);
             net.Write([4, (byte)(at + n == data.Length ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 51, (byte)id, 0, .. data[at..(at + n)]]);
         }
-        o.SetLength(0);
+        reply.SetLength(0);
     }
 
     void Prelogin()
@@ -76,12 +76,12 @@ class Tds(TcpClient client)
         int at = options.Length * 5 + 1;
         foreach (var (id, v) in options) { B(id); B(at >> 8); B(at); B(0); B(v.Length); at += v.Length; }
         B(0xFF);
-        foreach (var (_, v) in options) o.Write(v);
+        foreach (var (_, v) in options) reply.Write(v);
     }
 
     void Login()
     {
-        var catalog = Encoding.Unicode.GetString(m, m[68] | m[69] << 8, (m[70] | m[71] << 8) * 2).ToLowerInvariant();
+        var catalog = Encoding.Unicode.GetString(request, request[68] | request[69] << 8, (request[70] | request[71] << 8) * 2).ToLowerInvariant();
         if (catalog == "") catalog = "master";
         if (!Catalogs.ContainsKey(catalog))
         {
@@ -91,11 +91,11 @@ class Tds(TcpClient client)
         }
         db = new SqliteConnection(ConnectionString(catalog));
         db.Open();
-        int size = BitConverter.ToInt32(m, 8) is var s and >= 512 and <= 32767 ? s : 4096;
+        int size = BitConverter.ToInt32(request, 8) is var s and >= 512 and <= 32767 ? s : 4096;
         var p = Token(0xE3); B(1); BVar(catalog); BVar("master"); End(p); // ENVCHANGE database
-        p = Token(0xE3); B(7); B(5); o.Write(Collation); B(0); End(p); // collation
+        p = Token(0xE3); B(7); B(5); reply.Write(Collation); B(0); End(p); // collation
         p = Token(0xE3); B(2); BVar("us_english"); BVar(""); End(p); // language
-        p = Token(0xAD); B(1); o.Write([0x74, 0, 0, 4]); BVar("Microsoft SQL Server"); o.Write([15, 0, 0x07, 0xD0]); End(p); // LOGINACK
+        p = Token(0xAD); B(1); reply.Write([0x74, 0, 0, 4]); BVar("Microsoft SQL Server"); reply.Write([15, 0, 0x07, 0xD0]); End(p); // LOGINACK
         p = Token(0xE3); B(4); BVar(size.ToString()); BVar("4096"); End(p); // packet size
         Done(0xFD, 0, 0);
         Send();
@@ -108,14 +108,14 @@ class Tds(TcpClient client)
         var args = new List<(string, object)>();
         try
         {
-            pos = BitConverter.ToInt32(m); // after ALL_HEADERS
-            int nameLength = U16();
-            var proc = nameLength == 0xFFFF ? (U16() == 10 ? "sp_executesql" : "#proc") : Str(nameLength);
+            pos = BitConverter.ToInt32(request); // after ALL_HEADERS
+            int nameLength = ReadU16();
+            var proc = nameLength == 0xFFFF ? (ReadU16() == 10 ? "sp_executesql" : "#proc") : Str(nameLength);
             if (proc.ToLowerInvariant() != "sp_executesql") throw new NotSupportedException($"Only sp_executesql is supported, not {proc}");
-            U16(); // option flags
-            for (int i = 0; pos < m.Length; i++) // parameters: name, status flags, TYPE_INFO, value
+            ReadU16(); // option flags
+            for (int i = 0; pos < request.Length; i++) // parameters: name, status flags, TYPE_INFO, value
             {
-                var name = Str(m[pos++]);
+                var name = Str(request[pos++]);
                 pos++;
                 var value = Value();
                 if (name == "@stmt" || (name == "" && i == 0)) sql = value as string;
@@ -134,11 +134,11 @@ class Tds(TcpClient client)
     // One RPC parameter value, as something SQLite can bind.
     object Value()
     {
-        byte t = m[pos++];
+        byte t = request[pos++];
         if (t is 0x26 or 0x68 or 0x6D or 0x24) // intN, bitN, floatN, uniqueidentifier
         {
             pos++; // TYPE_INFO length
-            int n = m[pos++];
+            int n = request[pos++];
             var b = Bytes(n);
             return n == 0 ? DBNull.Value : t switch
             {
@@ -149,15 +149,15 @@ class Tds(TcpClient client)
         }
         if (t is 0xE7 or 0xEF or 0xA7 or 0xAF) // nvarchar, nchar, varchar, char; PLP when (max)
         {
-            int max = U16(), n;
+            int max = ReadU16(), n;
             pos += 5; // collation
-            var b = max == 0xFFFF ? Plp() : (n = U16()) == 0xFFFF ? null : Bytes(n);
+            var b = max == 0xFFFF ? Plp() : (n = ReadU16()) == 0xFFFF ? null : Bytes(n);
             return b == null ? DBNull.Value : (t > 0xE0 ? Encoding.Unicode : Encoding.Latin1).GetString(b);
         }
         if (t == 0x63) // ntext: how @stmt comes when longer than 4000 characters
         {
             pos += 9;
-            int n = BitConverter.ToInt32(m, pos);
+            int n = BitConverter.ToInt32(request, pos);
             pos += 4;
             return n == -1 ? DBNull.Value : Encoding.Unicode.GetString(Bytes(n));
         }
@@ -167,15 +167,15 @@ class Tds(TcpClient client)
     byte[] Plp()
     {
         pos += 8;
-        if (BitConverter.ToInt64(m, pos - 8) == -1) return null;
+        if (BitConverter.ToInt64(request, pos - 8) == -1) return null;
         var b = new MemoryStream();
-        for (int n; (n = BitConverter.ToInt32(m, pos)) != 0;) { pos += 4; b.Write(Bytes(n)); }
+        for (int n; (n = BitConverter.ToInt32(request, pos)) != 0;) { pos += 4; b.Write(Bytes(n)); }
         pos += 4;
         return b.ToArray();
     }
 
-    byte[] Bytes(int n) { pos += n; return m[(pos - n)..pos]; }
-    int U16() => m[pos++] | m[pos++] << 8;
+    byte[] Bytes(int n) { pos += n; return request[(pos - n)..pos]; }
+    int ReadU16() => request[pos++] | request[pos++] << 8;
     string Str(int chars) => Encoding.Unicode.GetString(Bytes(chars * 2));
 
     // Each statement in turn; one result set per statement that has columns; stops at the first error.
@@ -205,7 +205,7 @@ class Tds(TcpClient client)
         }
         if (rpc) { B(0x79); I32(0); Done(0xFE, 0, 0); } // RETURNSTATUS 0, DONEPROC
         else if (last < 0) Done(0xFD, 0, 0);
-        else o.GetBuffer()[last] &= 0xFE; // no "more" bit on the batch's last DONE
+        else reply.GetBuffer()[last] &= 0xFE; // no "more" bit on the batch's last DONE
     }
 
     void Result(SqliteDataReader r, List<object[]> rows)
@@ -219,7 +219,7 @@ class Tds(TcpClient client)
                 : values.Any(v => Text(v).Length > 4000) ? 'm' : 's';
             I32(0); U16(1); // user type; flags: nullable
             if (kinds[c] is 'i' or 'f') { B(kinds[c] == 'i' ? 0x26 : 0x6D); B(8); }
-            else { B(0xE7); U16(kinds[c] == 'm' ? 0xFFFF : 8000); o.Write(Collation); }
+            else { B(0xE7); U16(kinds[c] == 'm' ? 0xFFFF : 8000); reply.Write(Collation); }
             var name = r.GetName(c);
             BVar(name.Length > 128 ? name[..128] : name);
         }
@@ -231,10 +231,10 @@ class Tds(TcpClient client)
                 var (kind, v) = (kinds[c], row[c]);
                 var b = v is DBNull ? null : kind == 'i' ? BitConverter.GetBytes((long)v) : kind == 'f' ? BitConverter.GetBytes(Convert.ToDouble(v))
                     : Encoding.Unicode.GetBytes(Text(v));
-                if (kind is 'i' or 'f') { B(b == null ? 0 : 8); o.Write(b ?? []); }
-                else if (kind == 's') { U16(b?.Length ?? 0xFFFF); o.Write(b ?? []); }
+                if (kind is 'i' or 'f') { B(b == null ? 0 : 8); reply.Write(b ?? []); }
+                else if (kind == 's') { U16(b?.Length ?? 0xFFFF); reply.Write(b ?? []); }
                 else if (b == null) I64(-1);
-                else { I64(b.Length); I32(b.Length); o.Write(b); I32(0); } // PLP: total length, one chunk, terminator
+                else { I64(b.Length); I32(b.Length); reply.Write(b); I32(0); } // PLP: total length, one chunk, terminator
             }
         }
     }
@@ -245,7 +245,7 @@ class Tds(TcpClient client)
     {
         var p = Token(0xAA);
         I32(number); B(1); B(severity);
-        U16(message.Length); o.Write(Encoding.Unicode.GetBytes(message));
+        U16(message.Length); reply.Write(Encoding.Unicode.GetBytes(message));
         BVar("SqlServer stand-in"); BVar(""); I32(1);
         End(p);
     }
@@ -254,14 +254,14 @@ class Tds(TcpClient client)
     int Done(byte token, int status, long count, int command = 0xC1)
     {
         B(token); U16(status); U16(command); I64(count);
-        return (int)o.Length - 12;
+        return (int)reply.Length - 12;
     }
 
-    int Token(byte token) { B(token); U16(0); return (int)o.Length - 2; }
-    void End(int at) { int n = (int)o.Length - at - 2; o.GetBuffer()[at] = (byte)n; o.GetBuffer()[at + 1] = (byte)(n >> 8); }
-    void B(int b) => o.WriteByte((byte)b);
+    int Token(byte token) { B(token); U16(0); return (int)reply.Length - 2; }
+    void End(int at) { int n = (int)reply.Length - at - 2; reply.GetBuffer()[at] = (byte)n; reply.GetBuffer()[at + 1] = (byte)(n >> 8); }
+    void B(int b) => reply.WriteByte((byte)b);
     void U16(int v) { B(v); B(v >> 8); }
-    void I32(int v) => o.Write(BitConverter.GetBytes(v));
-    void I64(long v) => o.Write(BitConverter.GetBytes(v));
-    void BVar(string s) { B(s.Length); o.Write(Encoding.Unicode.GetBytes(s)); }
+    void I32(int v) => reply.Write(BitConverter.GetBytes(v));
+    void I64(long v) => reply.Write(BitConverter.GetBytes(v));
+    void BVar(string s) { B(s.Length); reply.Write(Encoding.Unicode.GetBytes(s)); }
 }
