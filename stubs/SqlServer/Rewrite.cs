@@ -6,8 +6,8 @@ using System.Text.RegularExpressions;
 
 static class Rewrite
 {
-    const RegexOptions I = RegexOptions.IgnoreCase | RegexOptions.Singleline;
-    static readonly Regex Select = new(@"\bselect\b", I), Scope = new(@"[()]|\b(from|union|except|intersect|where|group|order|having|limit)\b", I);
+    const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+    static readonly Regex Select = new(@"\bselect\b", Options), Scope = new(@"[()]|\b(from|union|except|intersect|where|group|order|having|limit)\b", Options);
     static readonly (string, string)[] Simple = [(@"(\bwith\s*)?\(\s*nolock\s*\)", ""), (@"\bisnull(?=\s*\()", "ifnull"), (@"\bsys\s*\.\s*(\w+)", "sys_$1"), (@"(?<![\w@#$])N(?=')", "")];
 
     public static List<string> ToSqlite(string sql)
@@ -16,7 +16,7 @@ static class Rewrite
         {
             var sb = new StringBuilder();
             int last = 0;
-            foreach (Match m in Regex.Matches(Mask(sql), pattern, I))
+            foreach (Match m in Regex.Matches(Mask(sql), pattern, Options))
             {
                 sb.Append(sql, last, m.Index - last).Append(m.Result(replacement));
                 last = m.Index + m.Length;
@@ -94,7 +94,7 @@ static class Rewrite
         {
             var m = Mask(s);
             int q = Select.Matches(m)[k].Index + 6;
-            var top = Regex.Match(m[q..], @"^(\s+(?:distinct|all))?\s+top\s*(?:\(\s*([^()]+?)\s*\)|(\d+))", I);
+            var top = Regex.Match(m[q..], @"^(\s+(?:distinct|all))?\s+top\s*(?:\(\s*([^()]+?)\s*\)|(\d+))", Options);
             if (top.Success)
             {
                 int p = End(m, q, false);
@@ -112,9 +112,9 @@ static class Rewrite
             items.Reverse();
             foreach (var (x, y) in items)
             {
-                var al = Regex.Match(m[x..y], @"^(\s*(?:(?:distinct|all)\s+)?)(\[[^\]]*\]|[a-z_]\w*)\s*=(?![=<>])\s*(.*?)(\s*)$", I);
-                string Original(int g) => s.Substring(x + al.Groups[g].Index, al.Groups[g].Length);
-                if (al.Success) s = s[..x] + Original(1) + Original(3) + " as " + Original(2) + Original(4) + s[y..];
+                var alias = Regex.Match(m[x..y], @"^(\s*(?:(?:distinct|all)\s+)?)(\[[^\]]*\]|[a-z_]\w*)\s*=(?![=<>])\s*(.*?)(\s*)$", Options);
+                string Original(int g) => s.Substring(x + alias.Groups[g].Index, alias.Groups[g].Length);
+                if (alias.Success) s = s[..x] + Original(1) + Original(3) + " as " + Original(2) + Original(4) + s[y..];
             }
         }
         return s;
