@@ -53,11 +53,11 @@ namespace AutoHotKey.Tests
         [Fact]
         public void ChangeDateIsIgnoredForListedPrefixes()
         {
-            var event_ = Table("ev_event", "evt", "evt_key", null, "evt_key", "evt_add_date", "evt_change_date");
+            var eventTable = Table("ev_event", "evt", "evt_key", null, "evt_key", "evt_add_date", "evt_change_date");
             NetForumTable.TablePrefixesToIgnoreChangeDate.Add("evt");
             try
             {
-                Assert.Equal("evt_add_date desc", event_.OrderByRevisionDateClause);
+                Assert.Equal("evt_add_date desc", eventTable.OrderByRevisionDateClause);
             }
             finally
             {
